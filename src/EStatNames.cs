@@ -1,0 +1,5 @@
+public enum EStatNames
+{
+	None,
+	SilverBullet,
+}
