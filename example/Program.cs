@@ -9,6 +9,7 @@ using UnityEngine;
 static class Program
 {
 	static Steamworks Steam = new Steamworks();
+	static MethodInfo Update = typeof(Steamworks).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
 	
 	// More than two seconds of game time, so the plugin is polled
 	static void RunFrames()
@@ -16,7 +17,7 @@ static class Program
 		for (int Frame = 0; Frame < 50; Frame++)
 		{
 			Time.deltaTime = 0.05f;
-			typeof(Steamworks).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Steam, null);
+			Update.Invoke(Steam, null);
 		}
 	}
 	
