@@ -93,7 +93,9 @@ public class Steamworks : MonoBehaviour
 			}
 			else
 			{
+				SetStatValue(StatID, newValue);
 				SilverBulletHighest = newValue;
+				needsset = false;
 			}
 		}
 		

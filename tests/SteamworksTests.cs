@@ -55,10 +55,14 @@ public class SteamworksTests
 	{
 		int SilverBullet = (int)EStatNames.SilverBullet;
 		Steamworks.Init(0, 1, 0, None, Names(SilverBullet, "SilverBullet"), None);
-		Steamworks.SetStatValue(SilverBullet, 5);
+		FieldInfo Highest = typeof(Steamworks).GetField("SilverBulletHighest", BindingFlags.NonPublic | BindingFlags.Static);
+		Steamworks.SetStatValue(SilverBullet, 4);
+		Steamworks.IncrementStat(SilverBullet);
+		Highest.SetValue(null, 0);
 		Steamworks.Init(0, 1, 0, None, Names(SilverBullet, "SilverBullet"), None);
 		Steamworks.PollForUpdates();
 		Assert.Equal(-1, Steamworks.CurrentStatValue(SilverBullet));
+		Assert.Equal(5, Highest.GetValue(null));
 		
 		AchievementManager.SteamSetOfflineProgress("SilverBullet", 0.5d);
 		Steamworks.IncrementStat(SilverBullet);
