@@ -164,7 +164,7 @@ public class Steamworks : MonoBehaviour
 			
 			// Progress is value over goal, e.g. 3 of 10 gives 0.3; it can exceed 1 past the goal,
 			// and a Goal of 0 gives infinity or NaN, since this is double division.
-			AchievementManager.UpdateAchievementProgress((AchievementManager.EAchievementNames)AchievementID, (double)CurrentStatValue(StatID) / (double)Goal);
+			AchievementManager.UpdateAchievementProgress((AchievementManager.EAchievementNames)AchievementID, (double)CurrentStatValue(StatID) / Goal);
 		}
 	}
 	
